@@ -173,6 +173,82 @@ namespace DiversityProjects.DorriLix
         public string key { get; set; }
         public Fields fields { get; set; }
     }
+
+    public class AvatarUrls6
+    {
+    }
+
+    public class Customfield10229
+    {
+    }
+
+    public class Priority
+    {
+    }
+
+    public class Customfield10101
+    {
+    }
+
+    public class Customfield10216
+    {
+    }
+
+    public class Assignee
+    {
+    }
+
+    public class Status
+    {
+    }
+
+    public class Creator
+    {
+    }
+
+    public class Reporter
+    {
+    }
+
+    public class Aggregateprogress
+    {
+    }
+
+    public class Customfield10202
+    {
+    }
+
+    public class Progress
+    {
+    }
+
+    public class Worklog
+    {
+    }
+
+    public class Issuetype
+    {
+    }
+
+    public class ImportProject
+    {
+    }
+
+    public class Watches
+    {
+    }
+
+    public class Customfield10010
+    {
+    }
+
+    public class Timetracking
+    {
+    }
+
+    public class Attachment
+    {
+    }
     #region Import
     /// <summary>
     /// Writes one list of imported values into the project given by ProjectID, merging agents into
