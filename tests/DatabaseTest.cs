@@ -39,13 +39,17 @@ namespace DiversityProjects.DorriLix.Tests
         }
 
         /// <summary>
-        /// The rows of the query, each with its columns joined by "|".
+        /// The rows of the query, each with its columns joined by "|", from the project database
+        /// or the one given.
         /// </summary>
-        protected static string[] Rows(string SQL)
+        protected static string[] Rows(string SQL, ServerConnection Database = null)
         {
             DataTable Table = new DataTable();
             string Message = "";
+            string Projects = Settings.ConnectionString;
+            if (Database != null) Settings.ConnectionString = Database.ConnectionString;
             FormFunctions.SqlFillTable(SQL, ref Table, ref Message);
+            Settings.ConnectionString = Projects;
             Assert.Equal("", Message);
             return Table.Rows.Cast<DataRow>().Select(Row => string.Join("|", Row.ItemArray)).ToArray();
         }

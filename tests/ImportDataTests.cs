@@ -28,16 +28,17 @@ namespace DiversityProjects.DorriLix.Tests
         public void LaterValuesUpdateAndRepeatedTextsAreStoredOnce()
         {
             string Error = "";
+            Execute("INSERT INTO ProjectIdentifierType (Type) VALUES ('ISBN')");
             Assert.True(this.Import(ref Error,
                 Value("Project", "Project", null, null, "Draft"),
                 Value("Project", "Project", null, null, "Final"),
                 Value("ProjectKeyword", null, null, null, "birds"),
                 Value("ProjectLabel", null, null, null, "birds"),
                 Value("ProjectIdentifier", "Type", null, " ID1 ", "DOI"),
-                Value("ProjectIdentifier", "Type", null, "ID1", "doi")), Error);
+                Value("ProjectIdentifier", "Type", null, "ID1", "ISBN")), Error);
             Assert.Equal(new[] { "1|Final" }, Rows("SELECT * FROM Project"));
             Assert.Equal(new[] { "1|en|1|birds|" }, Rows("SELECT * FROM ProjectDescriptor"));
-            Assert.Equal(new[] { "1|ID1|doi" }, Rows("SELECT * FROM ProjectIdentifier"));
+            Assert.Equal(new[] { "1|ID1|ISBN" }, Rows("SELECT * FROM ProjectIdentifier"));
         }
 
         [Fact]
