@@ -36,9 +36,10 @@ namespace DiversityWorkbench
                         SqliteCommand Insert = new SqliteCommand("", Database);
                         foreach (KeyValuePair<string, string> Value in Values)
                         {
+                            string Parameter = "@p" + Insert.Parameters.Count;
                             Names.Add(QuoteName(Value.Key));
-                            Parameters.Add("@p" + Parameters.Count);
-                            Insert.Parameters.AddWithValue(Parameters[Parameters.Count - 1], (object)Value.Value ?? DBNull.Value);
+                            Parameters.Add(Parameter);
+                            Insert.Parameters.AddWithValue(Parameter, (object)Value.Value ?? DBNull.Value);
                         }
                         Insert.CommandText = "INSERT INTO Agent (" + string.Join(", ", Names) + ") VALUES (" + string.Join(", ", Parameters) + "); SELECT last_insert_rowid()";
                         AgentID = Insert.ExecuteScalar();
