@@ -289,8 +289,8 @@ namespace DiversityProjects.DorriLix
         #region Functions
         /// <summary>
         /// Imports all values for this project. It returns false if an identifier type is missing,
-        /// and in that case nothing is written. It also returns false if the agent import fails or
-        /// is cancelled, or if any step leaves text in Error.
+        /// and in that case nothing is written. It also returns false, writing no other value, if the
+        /// agent import fails or is cancelled, or if any step leaves text in Error.
         /// </summary>
         public bool ImportData(ref string Error)
         {
@@ -314,9 +314,10 @@ namespace DiversityProjects.DorriLix
                         continue;
                         this.AddAgentInfo(GV);
                 }
-                // Agents are written before the remaining values. The result is kept in OK, but
-                // the second pass runs either way.
+                // Agents are written before the remaining values. When their import fails or is
+                // cancelled, the import stops here.
                 OK = this.ImportAgents(ref Error);
+                if (!OK) return false;
 
                 // Second pass: every value that does not belong to an agent table.
                 foreach (DiversityProjects.DorriLix.DorriLixValue GV in _DorriLixValues)
@@ -494,8 +495,8 @@ namespace DiversityProjects.DorriLix
                     // MergeAgent fills AgentURI and AgentName by reference. These returned values,
                     // not the imported names, identify the agent in ProjectAgent and
                     // ProjectAgentRole.
-                    OK = DiversityWorkbench.Agent.MergeAgent(ref AgentURI, ref AgentName, this._SCAgents, Values, Columns, (int)this._AgentsProjectID);
-                    if (OK)
+                    bool OK1 = DiversityWorkbench.Agent.MergeAgent(ref AgentURI, ref AgentName, this._SCAgents, Values, Columns, (int)this._AgentsProjectID);
+                    if (OK1)
                     {
                         string AgentNameSql = (AgentName ?? "").Replace("'", "''");
                         string AgentURISql = (AgentURI ?? "").Replace("'", "''");
@@ -512,9 +513,9 @@ namespace DiversityProjects.DorriLix
                             // grouped by. Values that carried identifier 3 give sequence 3.
                             SQL = "INSERT INTO ProjectAgent (ProjectID, AgentName, AgentURI, AgentType, AgentSequence) VALUES " +
                             "(" + this._ProjectID.ToString() + ", '" + AgentNameSql + "', '" + AgentURISql + "', '" + AgentTypeSql + "', " + val.Key.ToString() + ") ";
-                            if (!DiversityWorkbench.FormFunctions.SqlExecuteNonQuery(SQL, ref Error)) OK = false;
+                            if (!DiversityWorkbench.FormFunctions.SqlExecuteNonQuery(SQL, ref Error)) OK1 = false;
                         }
-                        if (OK)
+                        if (OK1)
                         {
 
                             // This is read back after the possible insert, so the ID comes from
@@ -542,18 +543,20 @@ namespace DiversityProjects.DorriLix
                                         if (R.Length == 1) Role = R[0]["Code"].ToString();
                                         else
                                         {
-                                            DiversityWorkbench.FormGetStringFromList fCountry = new DiversityWorkbench.FormGetStringFromList(dtRole, "Code", "Code", "Wrong role", "The role " + Role + " does not exist. Please select a valid role from the list", "", false, true, true, null);
-                                            // Cancelling this dialog stops the whole import.
-                                            // ImportAgents returns false without adding anything
-                                            // to Error, and the agents and roles written before
-                                            // this point remain.
-                                            fCountry.ShowDialog();
-                                            if (fCountry.DialogResult == System.Windows.Forms.DialogResult.OK)
-                                                Role = fCountry.SelectedString;
-                                            else
+                                            using (DiversityWorkbench.FormGetStringFromList fCountry = new DiversityWorkbench.FormGetStringFromList(dtRole, "Code", "Code", "Wrong role", "The role " + Role + " does not exist. Please select a valid role from the list", "", false, true, true, null))
                                             {
-                                                MessageBox.Show("Import stoped");
-                                                return false;
+                                                // Cancelling this dialog stops the whole import.
+                                                // ImportAgents returns false without adding anything
+                                                // to Error, and the agents and roles written before
+                                                // this point remain.
+                                                fCountry.ShowDialog();
+                                                if (fCountry.DialogResult == System.Windows.Forms.DialogResult.OK)
+                                                    Role = fCountry.SelectedString;
+                                                else
+                                                {
+                                                    MessageBox.Show("Import stoped");
+                                                    return false;
+                                                }
                                             }
                                         }
                                     }
@@ -576,6 +579,8 @@ namespace DiversityProjects.DorriLix
                             }
                         }
                     }
+                    // A failed agent fails the agent import, while the later agents are still written.
+                    if (!OK1) OK = OK1;
                 }
                 catch (Exception ex)
                 {
@@ -687,6 +692,8 @@ namespace DiversityProjects.DorriLix
         public static bool IdentifierTypeAvailable(DorriLixValue Value, ref string Error, ref string Message)
         {
             bool OK = true;
+            // Only an error of this value is shown, not the ones Error already holds.
+            int ErrorLength = Error.Length;
             try
             {
                 if (Value.Identifier != null &&
@@ -710,9 +717,9 @@ namespace DiversityProjects.DorriLix
                 OK = false;
                 Error += ex.Message;
             }
-            if (Error.Length > 0)
+            if (Error.Length > ErrorLength)
             {
-                MessageBox.Show("Import procuded errors:\r\n" + Error);
+                MessageBox.Show("Import procuded errors:\r\n" + Error.Substring(ErrorLength));
                 OK = false;
             }
             return OK;
@@ -771,17 +778,18 @@ namespace DiversityProjects.DorriLix
                 else
                 {
                     DiversityWorkbench.Data.Table tab = new DiversityWorkbench.Data.Table(Table, DiversityWorkbench.Settings.ConnectionString);
-                    SQL = "SELECT COUNT(*) FROM " + QuoteName(Table) + " WHERE ProjectID = " + this._ProjectID.ToString();
+                    string Where = " WHERE ProjectID = " + this._ProjectID.ToString();
                     // The value joins the lookup only when its column is part of the primary key.
                     // Otherwise the count covers every row of the project: with none, a row is
-                    // inserted; with exactly one, it is updated in place.
+                    // inserted; with exactly one, the row the lookup found is updated in place.
                     if (tab.PrimaryKeyColumnList.Contains(Column))
-                        SQL += " AND " + QuoteName(Column) + " = '" + (Value ?? "").Replace("'", "''") + "'";
+                        Where += " AND " + QuoteName(Column) + " = '" + (Value ?? "").Replace("'", "''") + "'";
+                    SQL = "SELECT COUNT(*) FROM " + QuoteName(Table) + Where;
                     string Exists = DiversityWorkbench.FormFunctions.SqlExecuteScalar(SQL, ref Error, false, false);
                     if (Exists == "0")
                         SQL = "INSERT INTO " + QuoteName(Table) + " (ProjectID, " + QuoteName(Column) + ") VALUES (" + this._ProjectID.ToString() + ", '" + Value.Replace("'", "''") + "')";
                     else if (Exists == "1")
-                        SQL = "UPDATE " + QuoteName(Table) + " SET " + QuoteName(Column) + " = '" + Value.Replace("'", "''") + "' WHERE ProjectID = " + this._ProjectID.ToString();
+                        SQL = "UPDATE " + QuoteName(Table) + " SET " + QuoteName(Column) + " = '" + Value.Replace("'", "''") + "'" + Where;
                 }
                 DiversityWorkbench.FormFunctions.SqlExecuteNonQuery(SQL, ref Error);
             }
@@ -834,7 +842,8 @@ namespace DiversityProjects.DorriLix
                     SQL += ")";
                 }
                 else if (Exists == "1")
-                    SQL = "UPDATE " + QuoteName(Table) + " SET " + QuoteName(Column) + " = '" + Value.Replace("'", "''") + "' WHERE ProjectID = " + this._ProjectID.ToString() + " AND " + QuoteName(KeyColumn) + " = '" + (KeyValue ?? "").Replace("'", "''") + "'";
+                    SQL = "UPDATE " + QuoteName(Table) + " SET " + QuoteName(Column) + " = '" + Value.Replace("'", "''") + "' WHERE ProjectID = " + this._ProjectID.ToString() + " AND " + QuoteName(KeyColumn) + " = '" + (KeyValue ?? "").Replace("'", "''") + "'" +
+                        (tab.PrimaryKeyColumnList.Contains(Column) ? " AND " + QuoteName(Column) + " = '" + Value.Replace("'", "''") + "'" : "");
                 DiversityWorkbench.FormFunctions.SqlExecuteNonQuery(SQL, ref Error);
             }
             catch (Exception ex)

@@ -31,6 +31,7 @@ namespace DiversityProjects.DorriLix.Tests
                 else Form.Close();
             }, this.Titles))
                 return this.Import(ref Error,
+                    Value("Project", "Project", null, null, "Birds"),
                     Value("Agent", "GivenName", null, "1", "Jane"),
                     Value("Agent", "InheritedName", null, "1", "Doe"),
                     Value("AgentContactInformation", "Email", null, "1", "jane@example.org"),
@@ -74,11 +75,25 @@ namespace DiversityProjects.DorriLix.Tests
             Assert.Equal(new[] { "Wrong role" }, this.Titles);
             Assert.Equal(new[] { "Zoological Society|Contact" }, Rows("SELECT AgentName, AgentRole FROM ProjectAgentRole WHERE ProjectAgentID = 2"));
 
-            Execute("DELETE FROM ProjectAgentRole WHERE ProjectAgentID = 2");
+            Execute("DELETE FROM ProjectAgentRole WHERE ProjectAgentID = 2; DELETE FROM Project");
             this.Titles.Clear();
             Assert.False(this.ImportAgents(ref Error, "Reviewer"));
             Assert.Equal(new[] { "Wrong role", "" }, this.Titles);
             Assert.Empty(Rows("SELECT * FROM ProjectAgentRole WHERE ProjectAgentID = 2"));
+            Assert.Empty(Rows("SELECT * FROM Project"));
+        }
+
+        [Fact]
+        public void AFailedMergeFailsTheImport()
+        {
+            string Error = "";
+            string Projects = Settings.ConnectionString;
+            Settings.ConnectionString = this.Agents.ConnectionString;
+            Execute("CREATE TRIGGER RefuseJane BEFORE INSERT ON Agent WHEN NEW.GivenName = 'Jane' BEGIN SELECT RAISE(ABORT, 'refused'); END");
+            Settings.ConnectionString = Projects;
+            Assert.False(this.ImportAgents(ref Error));
+            Assert.Equal(new[] { "Zoological Society" }, Rows("SELECT AgentName FROM ProjectAgent"));
+            Assert.Empty(Rows("SELECT * FROM Project"));
         }
     }
 }

@@ -35,10 +35,12 @@ namespace DiversityProjects.DorriLix.Tests
                 Value("ProjectKeyword", null, null, null, "birds"),
                 Value("ProjectLabel", null, null, null, "birds"),
                 Value("ProjectIdentifier", "Type", null, " ID1 ", "DOI"),
-                Value("ProjectIdentifier", "Type", null, "ID1", "ISBN")), Error);
+                Value("ProjectIdentifier", "Type", null, "ID1", "ISBN"),
+                Value("ProjectIdentifier", "Type", null, "ID2", "DOI"),
+                Value("ProjectIdentifier", "Identifier", null, null, "ID1")), Error);
             Assert.Equal(new[] { "1|Final" }, Rows("SELECT * FROM Project"));
             Assert.Equal(new[] { "1|en|1|birds|" }, Rows("SELECT * FROM ProjectDescriptor"));
-            Assert.Equal(new[] { "1|ID1|ISBN" }, Rows("SELECT * FROM ProjectIdentifier"));
+            Assert.Equal(new[] { "1|ID1|ISBN", "1|ID2|DOI" }, Rows("SELECT * FROM ProjectIdentifier"));
         }
 
         [Fact]
