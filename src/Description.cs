@@ -543,15 +543,15 @@ namespace DiversityProjects.DorriLix
                                         if (R.Length == 1) Role = R[0]["Code"].ToString();
                                         else
                                         {
-                                            using (DiversityWorkbench.FormGetStringFromList fCountry = new DiversityWorkbench.FormGetStringFromList(dtRole, "Code", "Code", "Wrong role", "The role " + Role + " does not exist. Please select a valid role from the list", "", false, true, true, null))
+                                            using (DiversityWorkbench.FormGetStringFromList fRole = new DiversityWorkbench.FormGetStringFromList(dtRole, "Code", "Code", "Wrong role", "The role " + Role + " does not exist. Please select a valid role from the list", "", false, true, true, null))
                                             {
                                                 // Cancelling this dialog stops the whole import.
                                                 // ImportAgents returns false without adding anything
                                                 // to Error, and the agents and roles written before
                                                 // this point remain.
-                                                fCountry.ShowDialog();
-                                                if (fCountry.DialogResult == System.Windows.Forms.DialogResult.OK)
-                                                    Role = fCountry.SelectedString;
+                                                fRole.ShowDialog();
+                                                if (fRole.DialogResult == System.Windows.Forms.DialogResult.OK)
+                                                    Role = fRole.SelectedString;
                                                 else
                                                 {
                                                     MessageBox.Show("Import stoped");
