@@ -700,10 +700,10 @@ namespace DiversityProjects.DorriLix
                     Value.Identifier.Length > 0 &&
                     Value.Column == "Type")
                 {
-                    string Source = DiversityWorkbench.FormFunctions.SqlExecuteScalar("SELECT Type FROM ProjectIdentifierType WHERE Type = '" + Value.Value.Replace("'", "''") + "'", ref Error, false, false);
+                    string StoredType = DiversityWorkbench.FormFunctions.SqlExecuteScalar("SELECT Type FROM ProjectIdentifierType WHERE Type = '" + Value.Value.Replace("'", "''") + "'", ref Error, false, false);
                     // The comparison ignores case, so a stored type that differs only in case
                     // still counts as present.
-                    if (Source.ToLower() != Value.Value.ToLower())
+                    if (StoredType.ToLower() != Value.Value.ToLower())
                     {
                         OK = false;
                         // A blank line separates the entries when several types are missing.
