@@ -306,7 +306,7 @@ namespace DiversityProjects.DorriLix
                 // First pass: collect only the agent-related values. One agent's fields can be
                 // spread over several values, so all of them must be gathered before ImportAgents
                 // runs.
-                foreach (DiversityProjects.DorriLix.DorriLixValue GV in _DorriLixValues)
+                foreach (DorriLixValue GV in _DorriLixValues)
                 {
                     if (!(GV.Table == "Agent" ||
                         GV.Table == "AgentContactInformation" ||
@@ -320,7 +320,7 @@ namespace DiversityProjects.DorriLix
                 if (!OK) return false;
 
                 // Second pass: every value that does not belong to an agent table.
-                foreach (DiversityProjects.DorriLix.DorriLixValue GV in _DorriLixValues)
+                foreach (DorriLixValue GV in _DorriLixValues)
                 {
                     if (!(GV.Table == "Agent" ||
                         GV.Table == "AgentContactInformation" ||
@@ -449,7 +449,7 @@ namespace DiversityProjects.DorriLix
                     }
                 }
             }
-            catch (System.Exception ex)
+            catch (Exception ex)
             {
                 ExceptionHandling.WriteToErrorLogFile(ex);
             }
@@ -469,7 +469,7 @@ namespace DiversityProjects.DorriLix
             string Message = "";
             FormFunctions.SqlFillTable(SQL, ref dtRole, ref Message);
 
-            foreach (System.Collections.Generic.KeyValuePair<int, AgentValue> val in this._AgentValues)
+            foreach (KeyValuePair<int, AgentValue> val in this._AgentValues)
             {
                 try
                 {
