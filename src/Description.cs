@@ -868,7 +868,7 @@ namespace DiversityProjects.DorriLix
 
     #endregion
 
-    #region NamingPattern
+    #region Settings
     /// <summary>
     /// Per-user settings for the import. Synchronized wraps the default instance so every access is
     /// locked. All string values default to empty, which the import treats as not set.
