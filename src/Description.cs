@@ -306,13 +306,13 @@ namespace DiversityProjects.DorriLix
                 // First pass: collect only the agent-related values. One agent's fields can be
                 // spread over several values, so all of them must be gathered before ImportAgents
                 // runs.
-                foreach (DorriLixValue GV in _DorriLixValues)
+                foreach (DorriLixValue Value in _DorriLixValues)
                 {
-                    if (!(GV.Table == "Agent" ||
-                        GV.Table == "AgentContactInformation" ||
-                        GV.Table == "ProjectAgentRole"))
+                    if (!(Value.Table == "Agent" ||
+                        Value.Table == "AgentContactInformation" ||
+                        Value.Table == "ProjectAgentRole"))
                         continue;
-                        this.AddAgentInfo(GV);
+                        this.AddAgentInfo(Value);
                 }
                 // Agents are written before the remaining values. When their import fails or is
                 // cancelled, the import stops here.
@@ -320,56 +320,56 @@ namespace DiversityProjects.DorriLix
                 if (!OK) return false;
 
                 // Second pass: every value that does not belong to an agent table.
-                foreach (DorriLixValue GV in _DorriLixValues)
+                foreach (DorriLixValue Value in _DorriLixValues)
                 {
-                    if (!(GV.Table == "Agent" ||
-                        GV.Table == "AgentContactInformation" ||
-                        GV.Table == "ProjectAgentRole"))
+                    if (!(Value.Table == "Agent" ||
+                        Value.Table == "AgentContactInformation" ||
+                        Value.Table == "ProjectAgentRole"))
                     {
                         // Null, blank and the literal text null in any case are skipped, so they
                         // never overwrite a stored value.
-                        if ((GV.Value == null) || (GV.Value.Trim().Length == 0) || (GV.Value.Trim().ToLower() == "null")) continue;
+                        if ((Value.Value == null) || (Value.Value.Trim().Length == 0) || (Value.Value.Trim().ToLower() == "null")) continue;
                         // SQL here only describes the current value for the error message and is
                         // never executed.
-                        SQL = "Table: " + GV.Table + "; ";
-                        if (GV.Column != null)
-                            SQL += "Column: " + GV.Column + "; ";
-                        if (GV.Setting != null)
-                            SQL += "Setting: " + GV.Setting + "; ";
-                        if (GV.Identifier != null)
-                            SQL += "Identifier: " + GV.Identifier + "; ";
-                        SQL += "Value: " + GV.Value;
+                        SQL = "Table: " + Value.Table + "; ";
+                        if (Value.Column != null)
+                            SQL += "Column: " + Value.Column + "; ";
+                        if (Value.Setting != null)
+                            SQL += "Setting: " + Value.Setting + "; ";
+                        if (Value.Identifier != null)
+                            SQL += "Identifier: " + Value.Identifier + "; ";
+                        SQL += "Value: " + Value.Value;
                         // The branches are checked in this order. A ProjectLicense value is
                         // handled by its column even if it also carries a Setting, and a Setting
                         // wins over an Identifier.
-                        if (GV.Setting != null && GV.Setting.Length > 0 && GV.Table == "ProjectAgentRole")
-                            InsertValue(GV.Table, GV.Column, GV.Setting, "AgentName", GV.Value, ref Error);
-                        else if (GV.Table == "ProjectLicense" && GV.Column == "LicenseHolder")
+                        if (Value.Setting != null && Value.Setting.Length > 0 && Value.Table == "ProjectAgentRole")
+                            InsertValue(Value.Table, Value.Column, Value.Setting, "AgentName", Value.Value, ref Error);
+                        else if (Value.Table == "ProjectLicense" && Value.Column == "LicenseHolder")
                         {
-                            InsertValue(GV.Table, GV.Column, GV.Value, ref Error);
+                            InsertValue(Value.Table, Value.Column, Value.Value, ref Error);
                             // The URI comes from the user's settings, not from the imported data,
                             // and is written only when one is set.
                             if (SettingsDorriLix.Default.LicenseHolderURI != null && SettingsDorriLix.Default.LicenseHolderURI.Length > 0)
-                                InsertValue(GV.Table, "LicenseHolderAgentURI", SettingsDorriLix.Default.LicenseHolderURI, ref Error);
+                                InsertValue(Value.Table, "LicenseHolderAgentURI", SettingsDorriLix.Default.LicenseHolderURI, ref Error);
                         }
-                        else if (GV.Table == "ProjectLicense" && GV.Column == "IPR")
+                        else if (Value.Table == "ProjectLicense" && Value.Column == "IPR")
                         {
                             // The IPR column is stored in IPRHolder.
-                            InsertValue(GV.Table, "IPRHolder", GV.Value, ref Error);
+                            InsertValue(Value.Table, "IPRHolder", Value.Value, ref Error);
                             if (SettingsDorriLix.Default.IPRURI != null && SettingsDorriLix.Default.IPRURI.Length > 0)
-                                InsertValue(GV.Table, "IPRHolderAgentURI", SettingsDorriLix.Default.IPRURI, ref Error);
+                                InsertValue(Value.Table, "IPRHolderAgentURI", SettingsDorriLix.Default.IPRURI, ref Error);
                         }
-                        else if (GV.Setting != null && GV.Setting.Length > 0)
+                        else if (Value.Setting != null && Value.Setting.Length > 0)
                         {
-                            InsertSetting(GV.Setting, GV.Value, ref Error);
+                            InsertSetting(Value.Setting, Value.Value, ref Error);
                         }
-                        else if (GV.Identifier != null && GV.Identifier.Length > 0)
+                        else if (Value.Identifier != null && Value.Identifier.Length > 0)
                         {
-                            this.InsertIdentifier(GV.Identifier, GV.Column, GV.Value, ref Error);
+                            this.InsertIdentifier(Value.Identifier, Value.Column, Value.Value, ref Error);
                         }
 
                         else
-                            InsertValue(GV.Table, GV.Column, GV.Value, ref Error);
+                            InsertValue(Value.Table, Value.Column, Value.Value, ref Error);
                     }
                 }
             }
@@ -664,9 +664,9 @@ namespace DiversityProjects.DorriLix
             string Message = "";
             try
             {
-                foreach (DorriLixValue GV in Values)
+                foreach (DorriLixValue Value in Values)
                 {
-                    bool OK1 = Project.IdentifierTypeAvailable(GV, ref Error, ref Message);
+                    bool OK1 = Project.IdentifierTypeAvailable(Value, ref Error, ref Message);
                     if (!OK1)
                         OK = OK1;
                 }
